@@ -95,7 +95,7 @@ namespace UnityEngine
 				if (!Object.Alive(routine.owner) || !routine.owner.gameObject.activeInHierarchy) {
 					s_routines.Remove(routine);
 				}
-				else if (s_frame >= routine.frame && Now >= routine.time - 1e-6 && s_routines.Contains(routine)) {
+				else if (s_frame >= routine.frame && Now >= routine.time - 1e-6) {
 					Step(routine);
 				}
 			}
