@@ -129,14 +129,18 @@ public class OutcomeFight : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Initializes ads only where supported. It then polls every 0.25 s until the ad service is
-	/// initialized and an ad is ready, shows it, and polls every 0.5 s until it closes before
-	/// loading Ranking.
+	/// Initializes ads only where supported, else loads Ranking at once. It then polls every 0.25 s
+	/// until the ad service is initialized and an ad is ready, shows it, and polls every 0.5 s
+	/// until it closes before loading Ranking.
 	/// </summary>
 	IEnumerator ShowAds() {
 		if (Advertisement.isSupported) {
 			Advertisement.Initialize (GAME_ID, m_enableTestMode);
 		} 
+		else {
+			SceneManager.LoadScene (NEXT_SCENE);
+			yield break;
+		}
 		while (!Advertisement.isInitialized || !Advertisement.IsReady()) {
 			yield return new WaitForSeconds (0.25f);
 		}

@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
@@ -157,6 +158,17 @@ public class JobTests : Play
 		Assert.DoesNotContain("scene: Ranking", AfterAd());
 		Player.Run(2f);
 		Assert.Contains("scene: Ranking", AfterAd());
+
+		// Where ads are not supported, Ranking loads at once on the second fight.
+		typeof(Advertisement).GetProperty("isSupported").SetValue(null, false);
+		for (int fight = 0; fight < 2; fight++) {
+			State.ForceState(GameState.State.GAME);
+			Player.Load("OutcomeFight");
+			Tap();
+		}
+		string lastOutcome = Output.Substring(Output.LastIndexOf("scene: OutcomeFight"));
+		Assert.Contains("scene: Ranking", lastOutcome);
+		Assert.DoesNotContain("ad: showing", lastOutcome);
 	}
 
 	[Fact]

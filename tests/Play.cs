@@ -1,7 +1,7 @@
 /*
  * Drives the game as example/ starts it: the scenes that example/ registers, run by the stand-in's
  * player loop and its touches, with what the game prints captured. GameState starts anew for each
- * test.
+ * test, on a platform with ads.
  */
 using System;
 using System.IO;
@@ -30,6 +30,7 @@ public abstract class Play : IDisposable
 	{
 		Console.SetOut(m_output);
 		typeof(GameState).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(UnityEngine.Advertisements.Advertisement).GetProperty("isSupported").SetValue(null, true);
 		Scenes.Register();
 	}
 

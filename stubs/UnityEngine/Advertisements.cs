@@ -1,5 +1,5 @@
 // Stand-in for Unity's ad service: no ad is fetched; Show prints that an ad shows, and the ad
-// stays on screen for a few seconds of game time.
+// stays on screen for a few seconds of game time. The platform supports ads, as a phone does.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -9,7 +9,7 @@ namespace UnityEngine.Advertisements
 		private const double AD_SECONDS = 3;
 		private static double s_showEnd = double.MinValue;
 
-		public static bool isSupported { get { return true; } }
+		public static bool isSupported { get; internal set; } = true;
 
 		public static bool isInitialized { get; private set; }
 
