@@ -66,6 +66,7 @@ public class FightSetupWizard : MonoBehaviour {
             GameState.Instance.SetCurrentState(GameState.State.SETUP);
         } catch(GameState.WrongStateException ex) {
             ErrorUtils.ErrorOnLoad(ex.Message);
+            return;
         }
         m_camera = GetComponent<Camera>();
 

@@ -32,6 +32,7 @@ public class MenuLoader : MonoBehaviour
 		} 
 		catch (GameState.WrongStateException e) {
 			ErrorUtils.ErrorOnLoad (e.Message);
+			return;
 		} 
 
 		Camera camera = GetComponent<Camera> ();

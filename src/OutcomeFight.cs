@@ -33,6 +33,7 @@ public class OutcomeFight : MonoBehaviour
 		} 
 		catch (GameState.WrongStateException e) {
 			ErrorUtils.ErrorOnLoad (e.Message);
+			return;
 		} 
 
 		Camera camera = GetComponent<Camera> ();

@@ -22,6 +22,7 @@ public class RankingLoader : MonoBehaviour
 		} 
 		catch (GameState.WrongStateException e) {
 			ErrorUtils.ErrorOnLoad (e.Message);
+			return;
 		} 
 
 		int rankingA = GameState.Instance.GetRankingA ();
