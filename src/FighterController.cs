@@ -15,8 +15,8 @@ public class FighterController {
     private readonly Vector3 m_scaleFx;
     private readonly Quaternion m_rotationFx;
 
-    private Vector2 leftTouchOrigin = -Vector2.one;
-    private Vector2 rightTouchOrigin = -Vector2.one;
+    private Vector2 leftTouchOrigin = new Vector2(float.NegativeInfinity, float.NegativeInfinity);
+    private Vector2 rightTouchOrigin = new Vector2(float.NegativeInfinity, float.NegativeInfinity);
 
     public FighterController(Bounds controllerBounds, bool isTurned, FighterControllerListener listener, int fighterID,
             Sprite attackFx, Sprite defenseFx, Vector3 leftPositionFx, Vector3 rightPositionFx, Vector3 scaleFx, Quaternion rotationFx) {
