@@ -216,7 +216,7 @@ public class GameManager : FighterController.FighterControllerListener
             // Clear attack
             m_attackRequestTime = 0f;
         }
-        if (m_defenseRequestTime != 0f && Time.time - m_defenseRequestTime > DEFENSE_MARGIN)
+        if (m_defenseRequestTime != 0f && m_attackRequestTime == 0f && Time.time - m_defenseRequestTime > DEFENSE_MARGIN)
         {
             // Solve attack
             if (m_fighterA.GetID().Equals(m_attackerID))
