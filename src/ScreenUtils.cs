@@ -95,14 +95,14 @@ public static class ScreenUtils
 
 	public static IEnumerator FadeIn(SpriteRenderer renderer, float speedSeconds) {
 		float f = 0f;
-		// Starts fully transparent and raises alpha by 0.1 per wait, about ten steps; at 0.05 s
-		// that is roughly half a second.
-		while (f <= 1) {
+		// Starts fully transparent and raises alpha by 0.1 per wait up to fully opaque, eleven
+		// steps; at 0.05 s that is roughly half a second.
+		while (f < 1.05f) {
 			if (renderer == null) {
 				break;
 			}
 			Color c = renderer.material.color;
-			c.a = f;
+			c.a = Mathf.Clamp01 (f);
 			renderer.material.color = c;
 			yield return new WaitForSeconds (speedSeconds);
 			f += 0.1f;
@@ -111,14 +111,14 @@ public static class ScreenUtils
 
 	public static IEnumerator FadeOut(SpriteRenderer renderer, float speedSeconds) {
 		float f = 1f;
-		// Mirrors FadeIn, starting opaque and lowering alpha by 0.1 per wait until it drops below
-		// zero.
-		while (f >= 0) {
+		// Mirrors FadeIn, starting opaque and lowering alpha by 0.1 per wait down to fully
+		// transparent.
+		while (f > -0.05f) {
 			if (renderer == null) {
 				break;
 			}
 			Color c = renderer.material.color;
-			c.a = f;
+			c.a = Mathf.Clamp01 (f);
 			renderer.material.color = c;
 			yield return new WaitForSeconds (speedSeconds);
 			f -= 0.1f;
