@@ -77,7 +77,7 @@ public class SoundManager : MonoBehaviour
 	}
 
 	public bool IsAnyPlaying(AudioSource[] sources) {
-		foreach (AudioSource efxSource in m_efxSources) {
+		foreach (AudioSource efxSource in sources) {
 			if (efxSource.isPlaying) {
 				return (true);
 			}
