@@ -107,27 +107,26 @@ public class FighterController {
     }
 
     private void AttackFx(bool left) {
-        GameObject do_it = new GameObject("attackFxSpawn");
-        do_it.transform.position = left ? m_leftPositionFx : m_rightPositionFx;
-        do_it.transform.position = new Vector3(do_it.transform.position.x, do_it.transform.position.y, do_it.transform.position.z - 1);
-        do_it.transform.localScale = m_scaleFx;
-        do_it.transform.localScale = left ? new Vector3(m_scaleFx.x*-1, m_scaleFx.y, m_scaleFx.z) : m_scaleFx;
-        do_it.transform.rotation = m_rotationFx;
-        SpriteRenderer renderer = do_it.AddComponent<SpriteRenderer>();
+        GameObject fxSpawn = new GameObject("attackFxSpawn");
+        fxSpawn.transform.position = left ? m_leftPositionFx : m_rightPositionFx;
+        fxSpawn.transform.position = new Vector3(fxSpawn.transform.position.x, fxSpawn.transform.position.y, fxSpawn.transform.position.z - 1);
+        fxSpawn.transform.localScale = left ? new Vector3(m_scaleFx.x*-1, m_scaleFx.y, m_scaleFx.z) : m_scaleFx;
+        fxSpawn.transform.rotation = m_rotationFx;
+        SpriteRenderer renderer = fxSpawn.AddComponent<SpriteRenderer>();
         renderer.sprite = m_attackFx;
-        ControllerFxBehaviour behaviour = do_it.AddComponent<ControllerFxBehaviour>();
+        ControllerFxBehaviour behaviour = fxSpawn.AddComponent<ControllerFxBehaviour>();
         behaviour.Init(renderer);
     }
 
     private void DefenseFx(bool left) {
-        GameObject do_it = new GameObject("defenseFxSpawn");
-        do_it.transform.position = left ? m_leftPositionFx : m_rightPositionFx;
-        do_it.transform.position = new Vector3(do_it.transform.position.x, do_it.transform.position.y, do_it.transform.position.z - 1);
-        do_it.transform.localScale = left ? new Vector3(m_scaleFx.x * -1, m_scaleFx.y, m_scaleFx.z) : m_scaleFx;
-        do_it.transform.rotation = m_rotationFx;
-        SpriteRenderer renderer = do_it.AddComponent<SpriteRenderer>();
+        GameObject fxSpawn = new GameObject("defenseFxSpawn");
+        fxSpawn.transform.position = left ? m_leftPositionFx : m_rightPositionFx;
+        fxSpawn.transform.position = new Vector3(fxSpawn.transform.position.x, fxSpawn.transform.position.y, fxSpawn.transform.position.z - 1);
+        fxSpawn.transform.localScale = left ? new Vector3(m_scaleFx.x * -1, m_scaleFx.y, m_scaleFx.z) : m_scaleFx;
+        fxSpawn.transform.rotation = m_rotationFx;
+        SpriteRenderer renderer = fxSpawn.AddComponent<SpriteRenderer>();
         renderer.sprite = m_defenseFx;
-        ControllerFxBehaviour behaviour = do_it.AddComponent<ControllerFxBehaviour>();
+        ControllerFxBehaviour behaviour = fxSpawn.AddComponent<ControllerFxBehaviour>();
         behaviour.Init(renderer);
     }
 
