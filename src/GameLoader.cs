@@ -83,7 +83,7 @@ public class GameLoader : MonoBehaviour
 
             // Creating pre-fight logic
             Vector3 preFightPos = new Vector3(cameraBounds.center.x, cameraBounds.center.y, -6); //place it before the ring
-            var preFightObject = (GameObject)(GameObject)Instantiate(m_preFight, preFightPos, Quaternion.identity);
+            var preFightObject = (GameObject)Instantiate(m_preFight, preFightPos, Quaternion.identity);
             PreFight preFight = preFightObject.GetComponent<PreFight>();
             preFight.ScaleIfNeeded(cameraBounds);
             StartCoroutine(PerformPreFight(preFight));
