@@ -43,15 +43,15 @@ public class OutcomeFight : MonoBehaviour
 		}
 
 		try {
-			bool playerAuWinner;
+			bool playerAWinner;
 			switch(GameState.Instance.GetWinner()) {
 
 			case GameState.Winner.PLAYER_A:
-				playerAuWinner = true;
+				playerAWinner = true;
 				break;
 
 			case GameState.Winner.PLAYER_B:
-				playerAuWinner = false;
+				playerAWinner = false;
 				break;
 
 			// Only PLAYER_A or PLAYER_B can be shown; any other value sends the game to the error
@@ -89,10 +89,10 @@ public class OutcomeFight : MonoBehaviour
 			objFighterB.transform.localScale = scale;
 
 			SpriteRenderer renderA = objFighterA.AddComponent<SpriteRenderer> ();
-			renderA.sprite = playerAuWinner ? setup.fighterAWinnerIcon : setup.fighterALoserIcon;
+			renderA.sprite = playerAWinner ? setup.fighterAWinnerIcon : setup.fighterALoserIcon;
 
 			SpriteRenderer renderB = objFighterB.AddComponent<SpriteRenderer>();
-			renderB.sprite = !playerAuWinner ? setup.fighterBWinnerIcon : setup.fighterBLoserIcon;
+			renderB.sprite = !playerAWinner ? setup.fighterBWinnerIcon : setup.fighterBLoserIcon;
 			
 			StartCoroutine (ScreenUtils.FadeIn (renderA, 0.05f));
 			StartCoroutine (ScreenUtils.FadeIn (renderB, 0.05f));
