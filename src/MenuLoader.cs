@@ -43,9 +43,9 @@ public class MenuLoader : MonoBehaviour
 
 		try {
 			Bounds bounds = ScreenUtils.OrthographicBounds (camera);
-			// Since extents.y is half of size.y, this reduces to bounds.center.y, so the logo is
-			// centred vertically.
-			float posY = bounds.center.y + bounds.extents.y - 0.5f * bounds.size.y;
+			// Since extents.y is half of size.y and LOGO_SPAN_Y is 0.5, this reduces to
+			// bounds.center.y, so the logo is centred vertically.
+			float posY = bounds.center.y + bounds.extents.y - LOGO_SPAN_Y * bounds.size.y;
 			Vector3 logoPos = new Vector3 (bounds.center.x, posY);
 			Vector3 logoBounds = ScreenUtils.GetSizeFromSprite (m_logo);
 			// Leaves a 10% total margin: a 5.625-unit-wide view gives a 5.0625-unit logo.

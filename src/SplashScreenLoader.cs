@@ -25,8 +25,8 @@ public class SplashScreenLoader : MonoBehaviour
 
 		try {
 			Bounds bounds = ScreenUtils.OrthographicBounds (camera);
-			// This reduces to bounds.center.y because extents.y is half of size.y.
-			float posY = bounds.center.y + bounds.extents.y - 0.5f * bounds.size.y;
+			// With LOGO_SPAN_Y at 0.5 this reduces to bounds.center.y, as extents.y is half of size.y.
+			float posY = bounds.center.y + bounds.extents.y - LOGO_SPAN_Y * bounds.size.y;
 			Vector3 logoPos = new Vector3 (bounds.center.x, posY);
 			Vector3 logoBounds = ScreenUtils.GetSizeFromSprite (m_logo);
 			// The 5% margin gives a 5.344-unit logo in a 5.625-unit view. The × 2 scale below
