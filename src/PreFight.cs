@@ -34,8 +34,8 @@ public class PreFight : MonoBehaviour
 	}
 
 	/// <summary>
-	/// At 0.1 s per step of 0.1 alpha, the wall fades in about one second. At 0.085 s per step, the
-	/// gloves fade in about 0.85 s while their animation runs.
+	/// At 0.1 s per step of 0.1 alpha, the wall fades out in about one second. At 0.085 s per step, the
+	/// gloves fade out in about 0.85 s while their animation runs.
 	/// </summary>
 	public void Finish() {
 		StartCoroutine (ScreenUtils.FadeOut (m_blackWall.GetComponent<SpriteRenderer>(), 0.1f));
